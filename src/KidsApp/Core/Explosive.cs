@@ -34,8 +34,8 @@ namespace KidsApp.Core
 
         void FixedUpdate()
         {
-            // Once Explode is called, the blast runs again on every physics step, because exploded
-            // is never cleared.
+            // Each call of Explode gives one blast on the next physics step; exploded is cleared
+            // once it is applied.
             if(exploded)
             {
                 var origin = DetermineOrigin();
@@ -74,6 +74,7 @@ namespace KidsApp.Core
                 // invoke post-explosion event
                 if (OnPostExplosion != null)
                     OnPostExplosion(this, null);
+                exploded = false;
             }
         }
 

@@ -86,9 +86,9 @@ namespace KidsApp.UI
                 rakaatPanel[i].Init();
                 foreach (var c in rakaatPanel[i].cells)
                 {
-                    // Every detail from AfterRuku onward is treated as azkar and is shown only
+                    // Every detail from TakbirZekr onward is treated as azkar and is shown only
                     // when azkar is enabled.
-                    if (c.detail >= BubbleCreator.NamazDetails.AfterRuku)
+                    if (c.detail >= BubbleCreator.NamazDetails.TakbirZekr)
                         c.image.gameObject.SetActive(isAzkarEnabled);
                 }
                 rakaatPanel[i].panel.gameObject.SetActive(true);

@@ -118,9 +118,8 @@ namespace Sh.Tools
 
 		private static void SetDefaultValuesIfNeeded()
 		{
-			// On a first run the stored version may be null, and calling Equals on it would throw
-			// here.
-			if (!FIELD_VERSION.Value.Equals(VERSION))
+			// On a first run the stored version is null, which reads as not this version.
+			if (!VERSION.Equals(FIELD_VERSION.Value))
 			{
 				Reset();
 			}

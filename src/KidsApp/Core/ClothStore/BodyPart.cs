@@ -1,6 +1,6 @@
 using UnityEngine;
 using Sh.Tools;
-using Regal;
+using static KidsApp.Core.ClothStore.Regal;
 
 namespace KidsApp.Core.ClothStore
 {

@@ -1,5 +1,5 @@
 using KidsApp.UI.Dialogs;
-using Regal;
+using static KidsApp.Core.ClothStore.Regal;
 using Sh.Tools;
 using System;
 using System.Collections;

@@ -1,4 +1,4 @@
-using Regal;
+using static KidsApp.Core.ClothStore.Regal;
 using Sh.Tools;
 using System;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using KidsApp.Core.Audio;
 using KidsApp.UI;
 using Sh.Tools;
 using System.Collections;

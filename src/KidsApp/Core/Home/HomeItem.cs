@@ -29,7 +29,7 @@ namespace KidsApp.Core.Home
       }
     }
 
-    public virtual bool Interact(Core.Player.HomePlayer player)
+    public virtual bool Interact(HomePlayer player)
     {
       // The objective name must exist in HomeManager, as the index is used without a check.
       int i = HomeManager.current.FindObjectiveIndex(objective);
@@ -80,7 +80,7 @@ namespace KidsApp.Core.Home
       task();
     }
 
-    void BeginTransition(Core.Player.HomePlayer player)
+    void BeginTransition(HomePlayer player)
     {
       transition.StartTransition(player.animWalk.transform.position, endTransitionSpriteRend.transform.position, () =>
       {

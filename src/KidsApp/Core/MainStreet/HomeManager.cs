@@ -1,4 +1,3 @@
-using Quark;
 using Sh.Tools;
 using System.Collections;
 using System.Collections.Generic;

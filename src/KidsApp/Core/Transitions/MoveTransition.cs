@@ -36,7 +36,7 @@ namespace KidsApp.Core.Transitions
 			StartCoroutine(PlayTransition(startPos, endPos, callback));
 		}
 		
-		private IEnumerator PlayTransition(Vector3 startPos, Vector3 endPos, Action callback)
+		protected virtual IEnumerator PlayTransition(Vector3 startPos, Vector3 endPos, Action callback)
 		{
 			Keyframe[] keys = transitionCurve.keys;
 			// Duration is the curve's key span. Keys from 0 to 0.5 give a half-second slide. The

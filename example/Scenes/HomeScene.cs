@@ -1,0 +1,11 @@
+namespace KidsApp.Example
+{
+	/// <summary>The Home scene.</summary>
+	public static class HomeScene
+	{
+		public static void Build()
+		{
+			Rig.Build();
+		}
+	}
+}

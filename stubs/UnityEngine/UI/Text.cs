@@ -1,0 +1,15 @@
+// Plain stand-in for the Unity engine, written from the game's calls.
+
+namespace UnityEngine.UI
+{
+    public class Text : Graphic
+    {
+        public string text = "";
+
+        internal override string Look()
+        {
+            if (!enabled || string.IsNullOrEmpty(text)) return null;
+            return "\"" + text + "\"";
+        }
+    }
+}
