@@ -67,6 +67,9 @@ namespace KidsApp.Core
                     // Sent to this object's own components before it is destroyed.
                     SendMessage("OnPickup", this, SendMessageOptions.DontRequireReceiver);
                     Destroy(gameObject);
+                    // Destroy waits for the frame's end; turning the trigger off stops a later physics
+                    // step of this frame from picking it up again.
+                    GetComponent<Collider2D>().enabled = false;
                 }
             }
         }
