@@ -13,7 +13,7 @@ namespace KidsApp.Example
 	/// </summary>
 	public static class Program
 	{
-		const string Help = "commands: click NAME | key NAME | wait SECONDS | slide NAME VALUE | look | quit";
+		const string Help = "commands: click NAME | press NAME | release | key NAME | wait SECONDS | slide NAME VALUE | look | quit";
 
 		public static void Main()
 		{
@@ -56,6 +56,15 @@ namespace KidsApp.Example
 					if (target == null) return "nothing called '" + arg + "' is on the screen";
 					Host.Click(target);
 					return "> clicked " + arg;
+				case "press":
+					var held = Find(arg);
+					if (held == null) return "nothing called '" + arg + "' is on the screen";
+					if (Camera.main == null) return "no camera to press through";
+					Host.MouseDown(Camera.main.WorldToScreenPoint(held.transform.position));
+					return "> holding the mouse down on " + arg;
+				case "release":
+					Host.MouseUp();
+					return "> released the mouse";
 				case "key":
 					KeyCode key;
 					if (arg == "Cancel" || arg == "Jump" || arg == "Submit") Host.PressButton(arg);

@@ -21,7 +21,7 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		AudioClip audioClip;
-		public float volume = 1f;
+		float sourceVolume = 1f;
 		public float pitch = 1f;
 		public bool loop;
 		public bool mute;
@@ -39,6 +39,13 @@ namespace UnityEngine
 				playing = paused = false;
 				position = 0;
 			}
+		}
+
+		/// <summary>Kept between 0 and 1, as Unity keeps it.</summary>
+		public float volume
+		{
+			get { return sourceVolume; }
+			set { sourceVolume = Mathf.Clamp01(value); }
 		}
 
 		public bool isPlaying { get { return (playing && !paused) || oneShots.Count > 0; } }
@@ -91,6 +98,7 @@ namespace UnityEngine
 		internal override void CopyEngineState(Component copy, System.Collections.Generic.Dictionary<object, object> map)
 		{
 			((AudioSource)copy).audioClip = audioClip;
+			((AudioSource)copy).sourceVolume = sourceVolume;
 		}
 	}
 }
