@@ -124,6 +124,12 @@ namespace UnityEngine
 			if (s.endMessage != null) SendMessage(s.endMessage, SendMessageOptions.DontRequireReceiver);
 		}
 
+		/// <summary>What the state's clip would show: a state entered by a condition is named.</summary>
+		internal override string Look()
+		{
+			return current != null && current.when != null ? "animation " + current.name : null;
+		}
+
 		internal override void CopyEngineState(Component copy, Dictionary<object, object> map)
 		{
 			var a = (Animator)copy;

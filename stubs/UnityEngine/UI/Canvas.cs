@@ -10,5 +10,10 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1;
+
+        internal override string Look()
+        {
+            return alpha < 1 ? "alpha " + alpha.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) : null;
+        }
     }
 }
