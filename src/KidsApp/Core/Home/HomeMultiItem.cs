@@ -13,8 +13,8 @@ namespace KidsApp.Core.Home
 
         public override bool Interact(HomePlayer player)
         {
-            // Calling again after every item has succeeded indexes past the array end.
-            if(items[curItemIndex].Interact(player))
+            // Once every item has succeeded, a further interaction does nothing, as a done item's.
+            if(curItemIndex < items.Length && items[curItemIndex].Interact(player))
             {
                 curItemIndex++;
                 if(curItemIndex == items.Length)
