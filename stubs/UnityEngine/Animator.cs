@@ -124,10 +124,12 @@ namespace UnityEngine
 			if (s.endMessage != null) SendMessage(s.endMessage, SendMessageOptions.DontRequireReceiver);
 		}
 
-		/// <summary>What the state's clip would show: a state entered by a condition is named.</summary>
+		/// <summary>What the state's clip would show: a state entered by a condition is named; a looping one shows its float parameters.</summary>
 		internal override string Look()
 		{
-			return current != null && current.when != null ? "animation " + current.name : null;
+			var parts = parameters.Where(p => p.Value is float && current != null && current.loop).Select(p => p.Key + " " + ((float)p.Value).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)).ToList();
+			if (current != null && current.when != null) parts.Insert(0, "animation " + current.name);
+			return parts.Count > 0 ? string.Join(", ", parts) : null;
 		}
 
 		internal override void CopyEngineState(Component copy, Dictionary<object, object> map)
