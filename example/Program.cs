@@ -34,7 +34,11 @@ namespace KidsApp.Example
 				var command = space < 0 ? line : line.Substring(0, space);
 				var arg = space < 0 ? "" : line.Substring(space + 1).Trim();
 				if (command == "quit") break;
-				Console.WriteLine(Run(command, arg));
+				var loads = Host.Lines.Count(l => l.StartsWith("scene: "));
+				var said = Run(command, arg);
+				// A scene loaded at the end of the last frame has not started yet: run its first frame, as Unity does before it shows.
+				if (Host.Lines.Count(l => l.StartsWith("scene: ")) != loads) Host.Step();
+				Console.WriteLine(said);
 			}
 		}
 

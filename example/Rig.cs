@@ -150,6 +150,7 @@ namespace KidsApp.Example
 
 			m.gafCredits = Make.Ui("GafCredits", canvas).AddComponent<GAFBakedMovieClip>();
 			m.gafCredits.framesCount = 300;
+			m.gafCredits.playAutomatically = true;
 			m.gafCredits.gameObject.SetActive(false);
 			m.btnCreditsBack = Make.Button("CreditsBack", canvas);
 			m.btnCreditsBack.gameObject.SetActive(false);
@@ -176,7 +177,7 @@ namespace KidsApp.Example
 			{
 				book.pageData[i].rightPage = Host.Sprite("page " + (2 * i + 1));
 				book.pageData[i].leftPage = Host.Sprite("page " + (2 * i + 2));
-				book.pageData[i].audioOffset = i * 10;
+				book.pageData[i].audioOffset = 5 + i * 10;
 			}
 			return book;
 		}

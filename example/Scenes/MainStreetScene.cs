@@ -9,6 +9,7 @@ namespace KidsApp.Example
 		public static void Build()
 		{
 			var rig = Rig.Build(null, true);
+			rig.gameManager.autoHideBtnInGameMenu = false;
 			var manager = Make.Add<HomeManager>("Street");
 			manager.gameObject.AddComponent<Animator>().AddState("StreetIntro", 3f);
 			manager.btnCreditsInMenu = rig.menuCredits;

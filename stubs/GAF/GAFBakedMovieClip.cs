@@ -10,6 +10,8 @@ namespace GAF.Core
 		/// <summary>Host settings: the timeline's length in frames and its frame rate.</summary>
 		public int framesCount = 30;
 		public float frameRate = 30f;
+		/// <summary>Host setting: plays from the first frame each time the clip is enabled.</summary>
+		public bool playAutomatically;
 
 		public event Action<GAFBakedMovieClip> on_start_play;
 		public event Action<GAFBakedMovieClip> on_stop_play;
@@ -44,6 +46,11 @@ namespace GAF.Core
 		{
 			time = frameNumber / frameRate;
 			play();
+		}
+
+		void OnEnable()
+		{
+			if (playAutomatically) gotoAndPlay(0);
 		}
 
 		void Update()

@@ -19,6 +19,8 @@ namespace UnityEngine
 		public static bool QuitRequested { get; internal set; }
 
 		static GameObject pressed;
+		/// <summary>A button clicked: the event system presses it within the next frame, as a mouse click would.</summary>
+		static UI.Button clicked;
 
 		internal static void Print(string line)
 		{
@@ -39,6 +41,7 @@ namespace UnityEngine
 			Lines.Clear();
 			QuitRequested = false;
 			pressed = null;
+			clicked = null;
 		}
 
 		public static void RegisterScene(string name, Action build) { SceneManager.Register(name, build); }
@@ -96,8 +99,7 @@ namespace UnityEngine
 			var button = go.GetComponent<UI.Button>();
 			if (button != null)
 			{
-				if (go.activeInHierarchy && button.isActiveAndEnabled && button.IsInteractable())
-					button.onClick.Invoke();
+				clicked = button;
 				Step();
 				return;
 			}
@@ -167,6 +169,10 @@ namespace UnityEngine
 		/// <summary>Pointer events for the collider under the mouse, as the event system sends them.</summary>
 		internal static void DispatchPointer()
 		{
+			var button = clicked;
+			clicked = null;
+			if (button != null && button.isActiveAndEnabled && button.IsInteractable())
+				button.onClick.Invoke();
 			if (Input.GetMouseButtonDown(0))
 			{
 				pressed = ObjectUnderMouse();

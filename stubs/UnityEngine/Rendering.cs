@@ -118,6 +118,13 @@ namespace UnityEngine
 		public float nearClipPlane = 0.3f;
 		public TransparencySortMode transparencySortMode;
 
+		/// <summary>Where the camera looks and how much it shows, so a zoom can be seen.</summary>
+		internal override string Look()
+		{
+			var p = transform.position;
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "view at ({0:0.##}, {1:0.##}), size {2:0.##}", p.x, p.y, orthographicSize);
+		}
+
 		public static Camera main
 		{
 			get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); }

@@ -25,7 +25,8 @@ namespace UnityEngine.UI
 
         internal override string Look()
         {
-            return IsInteractable() ? "button, interactable" : "button, not interactable";
+            var tint = IsInteractable() ? colors.normalColor : colors.disabledColor;
+            return (IsInteractable() ? "button, interactable" : "button, not interactable") + (tint != Color.white ? ", tinted " + tint : "");
         }
     }
 }
