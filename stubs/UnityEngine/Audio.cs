@@ -9,12 +9,11 @@ namespace UnityEngine
 	{
 		public int samples { get; private set; }
 		public int frequency { get; private set; }
-		public int channels { get; private set; }
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0; } }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 		}
 	}
 
@@ -24,7 +23,6 @@ namespace UnityEngine
 		float sourceVolume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		float position;
 		bool playing, paused;
 		readonly List<float> oneShots = new List<float>();

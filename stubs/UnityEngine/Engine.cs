@@ -198,9 +198,8 @@ namespace UnityEngine
 				c.EngineUpdate();
 			MovieTexture.Advance(Time.unscaledDeltaTime);
 			RunInvokes();
-			StepCoroutines(false);
+			StepCoroutines();
 			Broadcast("LateUpdate", Running());
-			StepCoroutines(true);
 			EndOfFrame();
 		}
 
@@ -272,7 +271,7 @@ namespace UnityEngine
 
 		internal static void Clear()
 		{
-			foreach (var go in objects.Where(o => o.transform.parent == null && !o.keepOnLoad).ToArray())
+			foreach (var go in objects.Where(o => o.transform.parent == null).ToArray())
 				DestroyNow(go);
 			toDestroy.Clear();
 			delayedDestroy.Clear();
@@ -280,8 +279,6 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			foreach (var go in objects.Where(o => o.transform.parent == null).ToArray())
-				go.keepOnLoad = false;
 			Clear();
 			objects.Clear();
 			coroutines.Clear();
@@ -351,13 +348,12 @@ namespace UnityEngine
 			}
 		}
 
-		static void StepCoroutines(bool endOfFrame)
+		static void StepCoroutines()
 		{
 			foreach (var co in coroutines.ToArray())
 			{
 				if (co.done || co.lastFrame == Time.frameCount || !co.owner || !co.owner.gameObject.activeInHierarchy) continue;
 				var w = co.waitFor;
-				if (endOfFrame != (w is WaitForEndOfFrame)) continue;
 				if (w is WaitForSeconds && Time.time < co.resumeTime) continue;
 				var child = w as Coroutine;
 				if (child != null && !child.done) continue;

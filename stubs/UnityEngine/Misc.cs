@@ -14,8 +14,6 @@ namespace UnityEngine
 		public static float timeScale = 1f, fixedDeltaTime = 0.02f;
 		public static int frameCount;
 
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
-
 		internal static void Reset()
 		{
 			time = deltaTime = unscaledTime = unscaledDeltaTime = 0;
@@ -56,14 +54,10 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return held.Contains("mouse" + button); }
 		public static bool GetMouseButtonDown(int button) { return down.Contains("mouse" + button); }
 		public static bool GetMouseButtonUp(int button) { return up.Contains("mouse" + button); }
-		public static bool GetButton(string name) { return held.Contains("button:" + name); }
 		public static bool GetButtonDown(string name) { return down.Contains("button:" + name); }
 		public static bool GetButtonUp(string name) { return up.Contains("button:" + name); }
-		public static bool GetKey(KeyCode key) { return held.Contains("key:" + key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains("key:" + key); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains("key:" + key); }
 		public static bool anyKey { get { return held.Count > 0; } }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
 	}
 
 	public static class Debug
@@ -99,7 +93,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value); }
-		public static bool HasKey(string key) { return prefs.ContainsKey(key); }
 		public static void DeleteAll() { prefs.Clear(); }
 
 		public static void Save()
@@ -182,7 +175,6 @@ namespace UnityEngine
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public static class QualitySettings

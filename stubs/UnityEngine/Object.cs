@@ -58,17 +58,6 @@ namespace UnityEngine
 			Engine.Destroy(obj, t);
 		}
 
-		public static void DontDestroyOnLoad(Object obj)
-		{
-			var go = obj as GameObject ?? (obj as Component)?.gameObject;
-			if (go) go.transform.root.gameObject.keepOnLoad = true;
-		}
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			return Engine.ActiveComponents().OfType<T>().FirstOrDefault();
-		}
-
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			return Engine.ActiveComponents().OfType<T>().ToArray();
@@ -78,7 +67,6 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool keepOnLoad;
 		bool active = true;
 
 		public string tag = "Untagged";
@@ -300,12 +288,8 @@ namespace UnityEngine
 
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.root == routine); }
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
 		public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
-		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.owner == this && i.method == methodName); }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -327,8 +311,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 }

@@ -69,7 +69,6 @@ namespace UnityEngine
 	public class EdgeCollider2D : Collider2D
 	{
 		public Vector2[] points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
-		public float edgeRadius;
 
 		public int pointCount { get { return points.Length; } }
 
@@ -88,14 +87,13 @@ namespace UnityEngine
 			return best;
 		}
 
-		public override bool OverlapPoint(Vector2 point) { return (Closest(point) - point).magnitude <= edgeRadius + 0.01f; }
+		public override bool OverlapPoint(Vector2 point) { return (Closest(point) - point).magnitude <= 0.01f; }
 	}
 
 	public class Rigidbody2D : Component
 	{
 		public bool isKinematic;
 		public Vector2 velocity;
-		public float angularVelocity;
 		public float gravityScale = 1f;
 		public float mass = 1f;
 		public float drag;
@@ -114,8 +112,6 @@ namespace UnityEngine
 		}
 
 		public void AddForceAtPosition(Vector2 f, Vector2 at, ForceMode2D mode = ForceMode2D.Force) { AddForce(f, mode); }
-
-		public void MovePosition(Vector2 p) { position = p; }
 
 		internal void Step(float dt)
 		{

@@ -92,7 +92,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public int sortingOrder;
 		public Material sharedMaterial = new Material { name = "Default" };
 		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 	}
@@ -101,7 +100,7 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
+		public bool flipX;
 
 		internal override string Look()
 		{
@@ -136,8 +135,6 @@ namespace UnityEngine
 		}
 
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 
 		public Vector3 WorldToScreenPoint(Vector3 p)
 		{

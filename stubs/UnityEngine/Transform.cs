@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal readonly List<Transform> children = new List<Transform>();
 		Transform parentTransform;
@@ -21,9 +21,6 @@ namespace UnityEngine
 		}
 
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
@@ -51,13 +48,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public Transform Find(string n)
-		{
-			foreach (var c in children)
-				if (c.name == n) return c;
-			return null;
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); }
@@ -75,18 +65,6 @@ namespace UnityEngine
 			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			var local = localPosition + localRotation * Vector3.Scale(localScale, p);
@@ -101,8 +79,6 @@ namespace UnityEngine
 		}
 
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
-
-		public void Translate(Vector3 translation) { position += translation; }
 
 		internal virtual void CopyTo(Transform t)
 		{
