@@ -89,6 +89,15 @@ namespace KidsApp.Example
 
 		public static AudioClip[] Clips(params string[] names) { return Array.ConvertAll(names, n => Clip(n)); }
 
+		/// <summary>Idle, then Approve and Disapprove on their triggers, each ending with the message that unlocks clicks.</summary>
+		public static Animator ApproveStates(Animator anim)
+		{
+			anim.AddState("Idle", 0);
+			anim.AddState("Approve", 1f, false, "Approve", "OnApproveAnimCompleted", "Idle");
+			anim.AddState("Disapprove", 1f, false, "Disapprove", "OnDisapproveAnimCompleted", "Idle");
+			return anim;
+		}
+
 		/// <summary>A curve from 0 to 1 over the seconds given.</summary>
 		public static AnimationCurve Curve(float seconds) { return AnimationCurve.Linear(0, 0, seconds, 1); }
 	}

@@ -103,9 +103,7 @@ namespace KidsApp.Example
 		{
 			var p = Make.Sprite(name + "Player", parent, 3, 0).gameObject.AddComponent<ClothStorePlayer>();
 			var anim = p.GetComponent<Animator>();
-			anim.AddState("Idle", 0);
-			anim.AddState("Approve", 1f, false, "Approve", "OnApproveAnimCompleted", "Idle");
-			anim.AddState("Disapprove", 1f, false, "Disapprove", "OnDisapproveAnimCompleted", "Idle");
+			Make.ApproveStates(anim);
 			p.audioSource = Make.Audio(p.gameObject);
 			p.sfxApprove = Make.Clip("approve", 1);
 			p.sfxDisapprove = Make.Clip("disapprove", 1);

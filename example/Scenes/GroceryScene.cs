@@ -44,9 +44,7 @@ namespace KidsApp.Example
 			var walk = Make.Sprite("PlayerWalk", player.transform);
 			player.animWalk = walk.gameObject.AddComponent<Animator>();
 			player.animApprove = player.gameObject.AddComponent<Animator>();
-			player.animApprove.AddState("Idle", 0);
-			player.animApprove.AddState("Approve", 1f, false, "Approve", "OnApproveAnimCompleted", "Idle");
-			player.animApprove.AddState("Disapprove", 1f, false, "Disapprove", "OnDisapproveAnimCompleted", "Idle");
+			Make.ApproveStates(player.animApprove);
 			player.positiveFeedback = Make.Clips("yummy");
 			player.negativeFeedback = Make.Clips("yuck");
 			player.audioSource = Make.Audio(player.gameObject);

@@ -27,9 +27,7 @@ namespace KidsApp.Example
 			player.animHomeCloth = Cloth("HomeCloth", player.transform);
 			player.animHomeCloth.gameObject.SetActive(false);
 			player.animApprove = player.gameObject.AddComponent<Animator>();
-			player.animApprove.AddState("Idle", 0);
-			player.animApprove.AddState("Approve", 1f, false, "Approve", "OnApproveAnimCompleted", "Idle");
-			player.animApprove.AddState("Disapprove", 1f, false, "Disapprove", "OnDisapproveAnimCompleted", "Idle");
+			Make.ApproveStates(player.animApprove);
 			player.positiveFeedback = Make.Clips("well-done");
 			player.negativeFeedback = Make.Clips("try-again");
 			player.audioSource = Make.Audio(player.gameObject);

@@ -18,9 +18,7 @@ namespace KidsApp.Example
 			var rig = Rig.Build(() => manager.RestartGame());
 			manager = Make.Add<MazeManager>("MazeManager");
 			var judge = manager.gameObject.AddComponent<Animator>();
-			judge.AddState("Idle", 0);
-			judge.AddState("Approve", 1f, false, "Approve", "OnApproveAnimCompleted", "Idle");
-			judge.AddState("Disapprove", 1f, false, "Disapprove", "OnDisapproveAnimCompleted", "Idle");
+			Make.ApproveStates(judge);
 
 			manager.knob = Make.Sprite("Knob").transform;
 			var roll = Make.Audio(manager.knob.gameObject, Make.Clip("knob-roll", 1));
