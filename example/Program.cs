@@ -63,8 +63,7 @@ namespace KidsApp.Example
 				case "press":
 					var held = Find(arg);
 					if (held == null) return "nothing called '" + arg + "' is on the screen";
-					if (Camera.main == null) return "no camera to press through";
-					Host.MouseDown(Camera.main.WorldToScreenPoint(held.transform.position));
+					Host.MouseDown(Host.ScreenPoint(held));
 					return "> holding the mouse down on " + arg;
 				case "release":
 					Host.MouseUp();

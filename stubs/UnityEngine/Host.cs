@@ -103,12 +103,17 @@ namespace UnityEngine
 				Step();
 				return;
 			}
+			MouseDown(ScreenPoint(go));
+			MouseUp();
+		}
+
+		/// <summary>Where the object stands on the screen: its collider's centre, or its position.</summary>
+		public static Vector3 ScreenPoint(GameObject go)
+		{
 			var cam = Camera.main;
 			var col = go.GetComponent<Collider2D>();
 			var world = col != null ? (Vector3)col.Center : go.transform.position;
-			var screen = cam != null ? cam.WorldToScreenPoint(world) : world;
-			MouseDown(screen);
-			MouseUp();
+			return cam != null ? cam.WorldToScreenPoint(world) : world;
 		}
 
 		public static void MouseDown(Vector3 screenPoint)

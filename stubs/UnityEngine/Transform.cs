@@ -1,6 +1,5 @@
 // A plain stand-in for the Unity engine, written from the game's calls: the transform hierarchy,
 // with local position, rotation and scale composed into world space, and the UI's RectTransform.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
