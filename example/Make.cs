@@ -98,6 +98,15 @@ namespace KidsApp.Example
 			return anim;
 		}
 
+		/// <summary>A looping Blink state, on from the start as the Blink bool is, left for a still pose once the bool is off.</summary>
+		public static Animator BlinkStates(Animator anim)
+		{
+			anim.AddState("Blink", 0.5f, true, "Blink");
+			anim.AddState("Steady", 0, false, "!Blink");
+			anim.SetBool("Blink", true);
+			return anim;
+		}
+
 		/// <summary>A curve from 0 to 1 over the seconds given.</summary>
 		public static AnimationCurve Curve(float seconds) { return AnimationCurve.Linear(0, 0, seconds, 1); }
 	}

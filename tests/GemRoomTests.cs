@@ -32,7 +32,7 @@ namespace KidsApp.Tests
 
 			Enter(1);
 			Host.Click("Movie2");
-			Assert.Contains("MessageText: \"Collect a full set of gems to open this house.\"", Host.Describe());
+			Assert.Contains("MessageText: \"Collect another full set of gems to open this movie.\"", Host.Describe());
 			Assert.Null(Host.Find("MovieDisplay"));
 			Assert.NotNull(Host.Find("Movie2Padlock"));
 		}

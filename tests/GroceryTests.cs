@@ -46,6 +46,8 @@ namespace KidsApp.Tests
 		public void ShoppingWalksToTheFoodEatsItAndReacts()
 		{
 			Open();
+			// Three seconds in, the first meal's wait ends before its eating clip does.
+			Host.Run(3);
 			Host.Click("StartButton");
 			Host.Click("Apple");
 			for (int i = 0; i < 300 && Host.Find("Apple") != null; i++)
@@ -73,7 +75,14 @@ namespace KidsApp.Tests
 			Assert.False(Play.Sounded("yuck"));
 
 			Host.Run(2);
-			Eat("Chips");
+			Host.Click("Chips");
+			int eating = 0;
+			for (int i = 0; i < 270; i++)
+			{
+				Host.Step();
+				if (Host.Describe().Contains("PlayerEating: movie clip")) eating++;
+			}
+			Assert.InRange(eating, 89, 91);
 			Assert.Equal(-5, X("Player"), 2);
 			Assert.True(Play.Sounded("yuck"));
 			Assert.True(Shows("HealthBar: image HealthBar filled 0"));

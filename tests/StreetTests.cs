@@ -170,6 +170,9 @@ namespace KidsApp.Tests
 			Host.Click("Mission Home");
 			Host.Step();
 			Assert.Equal("scene: Home", Scene);
+			Assert.Equal(1, Time.timeScale);
+			Host.Run(4.5f);
+			Assert.True(Shown("Greeting"));
 		}
 
 		[Fact]

@@ -19,6 +19,7 @@ namespace KidsApp.Example
 			var rig = Rig.Build();
 			// The room has no call of its own that shows the menu button, so it stays on from the start.
 			rig.gameManager.autoHideBtnInGameMenu = false;
+			rig.ui.messageBox.text.text = "Collect another full set of gems to open this movie.";
 
 			var manager = Make.Add<GemRoomManager>("GemRoomManager");
 			var player = manager.moviePlayer = Make.Ui("MoviePlayer", rig.ui.transform).AddComponent<MoviePlayer>();

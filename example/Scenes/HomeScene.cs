@@ -150,6 +150,7 @@ namespace KidsApp.Example
 			r.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
 			var item = r.gameObject.AddComponent<T>();
 			item.objective = objective;
+			item.animBlink = Make.BlinkStates(r.gameObject.AddComponent<Animator>());
 			return item;
 		}
 

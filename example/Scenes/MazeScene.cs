@@ -51,7 +51,7 @@ namespace KidsApp.Example
 			var push = path.button.gameObject.AddComponent<PushButton>();
 			push.normal = Host.Sprite(name + "Button");
 			push.pressed = Host.Sprite(name + "Button pressed");
-			path.buttonBlinkAnimator = path.button.gameObject.AddComponent<Animator>();
+			path.buttonBlinkAnimator = Make.BlinkStates(path.button.gameObject.AddComponent<Animator>());
 			return path;
 		}
 

@@ -39,6 +39,7 @@ namespace GAF.Core
 		{
 			if (!playing) return;
 			playing = false;
+			time = 0;
 			if (on_stop_play != null) on_stop_play(this);
 		}
 
@@ -59,7 +60,6 @@ namespace GAF.Core
 			time += Time.deltaTime;
 			if (time * frameRate >= framesCount)
 			{
-				time = 0;
 				stop();
 			}
 		}

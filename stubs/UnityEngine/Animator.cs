@@ -121,11 +121,11 @@ namespace UnityEngine
 			if (s.endMessage != null) SendMessage(s.endMessage, SendMessageOptions.DontRequireReceiver);
 		}
 
-		/// <summary>What the state's clip would show: a state entered by a condition is named; a looping one shows its float parameters.</summary>
+		/// <summary>What the state's clip would show: a state entered by a condition is named, unless it is a still pose; a looping one shows its float parameters.</summary>
 		internal override string Look()
 		{
 			var parts = parameters.Where(p => p.Value is float && current != null && current.loop).Select(p => p.Key + " " + ((float)p.Value).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)).ToList();
-			if (current != null && current.when != null) parts.Insert(0, "animation " + current.name);
+			if (current != null && current.when != null && current.length > 0) parts.Insert(0, "animation " + current.name);
 			return parts.Count > 0 ? string.Join(", ", parts) : null;
 		}
 

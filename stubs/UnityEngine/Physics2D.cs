@@ -107,6 +107,7 @@ namespace UnityEngine
 
 		public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
 		{
+			if (isKinematic) return;
 			if (mode == ForceMode2D.Impulse) velocity += f / mass;
 			else force += f;
 		}

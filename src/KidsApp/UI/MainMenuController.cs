@@ -394,6 +394,7 @@ namespace KidsApp.UI
             // Locked missions do nothing, and missionName must be a scene name.
             if (item.isLocked)
                 return;
+            OnContinue.Invoke();
             SceneManager.LoadScene(item.missionName);
         }
 
