@@ -174,7 +174,6 @@ namespace UnityEngine
 			Time.unscaledDeltaTime = Host.FrameTime;
 			Time.deltaTime = Host.FrameTime * Time.timeScale;
 			Time.time += Time.deltaTime;
-			Time.unscaledTime += Host.FrameTime;
 			Input.BeginFrame();
 
 			RunStarts();
@@ -398,7 +397,7 @@ namespace UnityEngine
 
 		static bool Serialized(FieldInfo f)
 		{
-			return !f.IsStatic && !f.IsNotSerialized && !f.IsInitOnly
+			return !f.IsStatic && !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly
 				&& (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
 		}
 
@@ -444,7 +443,7 @@ namespace UnityEngine
 
 		#region Instantiate
 
-		internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			var comp = original as Component;
 			var go = comp != null ? comp.gameObject : original as GameObject;
@@ -460,7 +459,6 @@ namespace UnityEngine
 				map.Where(p => p.Key is Component).ToList().ForEach(p => CopyFields(p.Key, p.Value, map));
 			}
 			finally { loading--; }
-			if (parent != null) copy.transform.SetParent(parent, false);
 			if (position.HasValue) copy.transform.position = position.Value;
 			if (rotation.HasValue) copy.transform.rotation = rotation.Value;
 			if (loading == 0)

@@ -10,13 +10,13 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		public static float time, deltaTime, unscaledTime, unscaledDeltaTime;
+		public static float time, deltaTime, unscaledDeltaTime;
 		public static float timeScale = 1f, fixedDeltaTime = 0.02f;
 		public static int frameCount;
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = 0;
+			time = deltaTime = unscaledDeltaTime = 0;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
 			frameCount = 0;
@@ -151,7 +151,6 @@ namespace UnityEngine
 		public static int width { get { return 1280; } }
 		public static int height { get { return 720; } }
 		public static int sleepTimeout;
-		public static bool fullScreen = true;
 
 		public static Resolution[] resolutions
 		{
@@ -168,7 +167,6 @@ namespace UnityEngine
 		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0)
 		{
 			currentResolution = new Resolution { width = width, height = height, refreshRate = preferredRefreshRate };
-			fullScreen = fullscreen;
 		}
 	}
 
@@ -234,7 +232,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0, m_Type1;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
@@ -277,13 +275,8 @@ namespace UnityEngine.Serialization
 
 namespace UnityEngine.Assertions
 {
-	public static class Assert
-	{
-		public static void IsTrue(bool condition, string message = null)
-		{
-			if (!condition) Debug.LogError("Assertion failed. " + message);
-		}
-	}
+	/// <summary>Held for the game's using lines; nothing calls it.</summary>
+	public static class Assert { }
 }
 
 namespace UnityEngine.SceneManagement
@@ -291,20 +284,19 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public int buildIndex { get; internal set; }
 	}
 
 	public static class SceneManager
 	{
 		static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
-		static Scene active = new Scene { name = "", buildIndex = -1 };
+		static Scene active = new Scene { name = "" };
 
 		internal static void Register(string name, Action build) { scenes.Add(new KeyValuePair<string, Action>(name, build)); }
 
 		internal static void Reset()
 		{
 			scenes.Clear();
-			active = new Scene { name = "", buildIndex = -1 };
+			active = new Scene { name = "" };
 		}
 
 		public static Scene GetActiveScene() { return active; }
@@ -322,7 +314,7 @@ namespace UnityEngine.SceneManagement
 				return;
 			}
 			Engine.Clear();
-			active = new Scene { name = scenes[index].Key, buildIndex = index };
+			active = new Scene { name = scenes[index].Key };
 			Host.Print("scene: " + active.name);
 			Engine.Build(scenes[index].Value);
 			foreach (var m in Engine.ActiveComponents().OfType<MonoBehaviour>().ToArray())

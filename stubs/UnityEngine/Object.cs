@@ -40,17 +40,12 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)Engine.Clone(original, null, null, null);
+			return (T)Engine.Clone(original, null, null);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			return (T)Engine.Clone(original, null, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Engine.Clone(original, parent, null, null);
+			return (T)Engine.Clone(original, position, rotation);
 		}
 
 		public static void Destroy(Object obj, float t = 0f)
@@ -72,8 +67,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 		public Transform transform { get; private set; }
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name, params Type[] components)
 		{
@@ -111,7 +104,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+				foreach (var r in new[] { req.m_Type0, req.m_Type1 })
 					if (r != null && !typeof(Transform).IsAssignableFrom(r) && GetComponent(r) == null)
 						AddComponent(r);
 			var c = (Component)Activator.CreateInstance(type, true);
@@ -183,11 +176,6 @@ namespace UnityEngine
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return Engine.objects.Where(o => o.activeInHierarchy && o.tag == tag).ToArray();
-		}
-
-		public static GameObject Find(string name)
-		{
-			return Engine.objects.FirstOrDefault(o => o.activeInHierarchy && o.name == name);
 		}
 	}
 
@@ -279,11 +267,6 @@ namespace UnityEngine
 				return null;
 			}
 			return Engine.StartCoroutine(this, routine);
-		}
-
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return StartCoroutine((IEnumerator)Engine.Call(this, methodName));
 		}
 
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.root == routine); }

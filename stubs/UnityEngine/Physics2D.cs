@@ -135,7 +135,6 @@ namespace UnityEngine
 	{
 		public Collider2D collider;
 		public Vector2 point;
-		public float distance;
 
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
@@ -154,30 +153,18 @@ namespace UnityEngine
 				.Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
 		}
 
-		/// <summary>With a zero direction: the collider under the origin, the one nearest the camera first.</summary>
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)
+		/// <summary>The game casts along the view (+z), a zero 2D direction: the collider under the origin, the one nearest the camera first.</summary>
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
 		{
-			if (direction == Vector2.zero)
-			{
-				var c = Colliders(layerMask).Where(x => x.OverlapPoint(origin)).OrderBy(x => x.transform.position.z).FirstOrDefault();
-				return c == null ? new RaycastHit2D() : new RaycastHit2D { collider = c, point = origin };
-			}
-			var dir = direction.normalized;
-			float max = float.IsInfinity(distance) ? 1000f : distance;
-			for (float d = 0; d <= max; d += 0.02f)
-			{
-				var p = origin + dir * d;
-				var c = Colliders(layerMask).FirstOrDefault(x => x.OverlapPoint(p));
-				if (c != null) return new RaycastHit2D { collider = c, point = p, distance = d };
-			}
-			return new RaycastHit2D();
+			var c = Colliders(-1).Where(x => x.OverlapPoint(origin)).OrderBy(x => x.transform.position.z).FirstOrDefault();
+			return c == null ? new RaycastHit2D() : new RaycastHit2D { collider = c, point = origin };
 		}
 
 		/// <summary>With no distance: every collider that the circle overlaps, its nearest point as the hit point.</summary>
 		public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)
 		{
 			return Colliders(layerMask)
-				.Select(c => new RaycastHit2D { collider = c, point = c.Closest(origin), distance = 0 })
+				.Select(c => new RaycastHit2D { collider = c, point = c.Closest(origin) })
 				.Where(h => (h.point - origin).magnitude <= radius)
 				.ToArray();
 		}

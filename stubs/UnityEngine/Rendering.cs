@@ -113,7 +113,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 		public float nearClipPlane = 0.3f;
 		public TransparencySortMode transparencySortMode;
 
