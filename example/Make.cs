@@ -71,9 +71,15 @@ namespace KidsApp.Example
 		/// <summary>A sprite with a box collider and a Selectable, as the game's clickable things are.</summary>
 		public static Selectable Clickable(string name, Transform parent = null, float x = 0, float y = 0, float width = 1, float height = 1)
 		{
+			return Clickable<Selectable>(name, parent, x, y, width, height);
+		}
+
+		/// <summary>A sprite with a box collider and a Selectable of that type (a BodyPart, say) that tints it.</summary>
+		public static T Clickable<T>(string name, Transform parent, float x, float y, float width, float height) where T : Selectable
+		{
 			var r = Sprite(name, parent, x, y);
 			r.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
-			var s = r.gameObject.AddComponent<Selectable>();
+			var s = r.gameObject.AddComponent<T>();
 			s.spriteRenderer = r;
 			return s;
 		}
@@ -95,6 +101,21 @@ namespace KidsApp.Example
 			anim.AddState("Idle", 0);
 			anim.AddState("Approve", 1f, false, "Approve", "OnApproveAnimCompleted", "Idle");
 			anim.AddState("Disapprove", 1f, false, "Disapprove", "OnDisapproveAnimCompleted", "Idle");
+			return anim;
+		}
+
+		/// <summary>A Show state entered on its trigger, ending with the message given (a stopwatch's StartTiming, say).</summary>
+		public static Animator ShowState(Animator anim, float length, string endMessage = null)
+		{
+			anim.AddState("Show", length, false, "Show", endMessage);
+			return anim;
+		}
+
+		/// <summary>A dialog's show state, under the name its script checks, while ShowDialog is on; then Hide, ending with OnHide.</summary>
+		public static Animator DialogStates(Animator anim, string showState)
+		{
+			anim.AddState(showState, 0.5f, false, "ShowDialog");
+			anim.AddState("Hide", 0.5f, false, "!ShowDialog", "OnHide");
 			return anim;
 		}
 

@@ -22,9 +22,6 @@ namespace KidsApp.Tests
 			Host.Run(9);
 		}
 
-		/// <summary>True when the look text has this line.</summary>
-		static bool Shows(string line) { return Host.Describe().Split('\n').Any(l => l.Trim() == line); }
-
 		static float X(string name) { return Host.Find(name).transform.position.x; }
 
 		[Fact]
@@ -64,7 +61,7 @@ namespace KidsApp.Tests
 			Assert.DoesNotContain("MealBegin", look);
 			Assert.Contains("PlayerEating: movie clip", look);
 			Assert.DoesNotContain("PlayerWalk", look);
-			Assert.True(Shows("HealthBar: image HealthBar filled 0"));
+			Assert.True(Play.Shows("HealthBar: image HealthBar filled 0"));
 
 			Host.Run(3);
 			look = Host.Describe();
@@ -85,7 +82,7 @@ namespace KidsApp.Tests
 			Assert.InRange(eating, 89, 91);
 			Assert.Equal(-5, X("Player"), 2);
 			Assert.True(Play.Sounded("yuck"));
-			Assert.True(Shows("HealthBar: image HealthBar filled 0"));
+			Assert.True(Play.Shows("HealthBar: image HealthBar filled 0"));
 			Assert.Contains("PlayerWalk: sprite PlayerWalk", Host.Describe());
 		}
 

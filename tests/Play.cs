@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using KidsApp.Example;
 using Sh.Tools;
@@ -33,5 +34,8 @@ namespace KidsApp.Tests
 
 		/// <summary>True when the clip has started since the test began.</summary>
 		public static bool Sounded(string clip) { return Host.Lines.Contains("♪ " + clip); }
+
+		/// <summary>True when the look has this line.</summary>
+		public static bool Shows(string line) { return Host.Describe().Split('\n').Any(l => l.Trim() == line); }
 	}
 }

@@ -16,7 +16,6 @@ namespace KidsApp.Tests
 			Host.Run(1.1f);
 		}
 
-		static bool Shows(string line) { return Host.Describe().Split('\n').Any(l => l.Trim() == line); }
 		static bool Shown(string name) { return Host.Find(name) != null; }
 		static string Scene { get { return Host.Describe().Split('\n')[0].Trim(); } }
 		static float Music { get { return GameManager.Current.audioMusic.volume; } }
@@ -56,7 +55,7 @@ namespace KidsApp.Tests
 		{
 			Street();
 			Host.Click("GemRoom");
-			Assert.True(Shows("MessageText: \"Collect a full set of gems to open this house.\""));
+			Assert.True(Play.Shows("MessageText: \"Collect a full set of gems to open this house.\""));
 			Assert.True(Shown("GemRoomPadlock"));
 			Host.Click("Grocery");
 			Host.Run(0.5f);
@@ -206,11 +205,11 @@ namespace KidsApp.Tests
 		{
 			Street();
 			Host.Click("CreditsButton");
-			Assert.True(Shows("GafCredits: movie clip at frame 1 of 300"));
+			Assert.True(Play.Shows("GafCredits: movie clip at frame 1 of 300"));
 			Assert.True(Selectable.isClickLocked);
 			Assert.False(Shown("Continue"));
 			Host.Run(1);
-			Assert.True(Shows("GafCredits: movie clip at frame 31 of 300"));
+			Assert.True(Play.Shows("GafCredits: movie clip at frame 31 of 300"));
 			Host.Click("CreditsBack");
 			Assert.False(Shown("GafCredits"));
 			Assert.False(Selectable.isClickLocked);
@@ -227,20 +226,20 @@ namespace KidsApp.Tests
 		{
 			Street();
 			Host.Click("IntroButton");
-			Assert.True(Shows("Cover: image Cover"));
+			Assert.True(Play.Shows("Cover: image Cover"));
 			Assert.True(Play.Sounded("narration"));
 			Assert.Equal(0.25f, Music);
 			Host.Run(6);
-			Assert.True(Shows("Cover: image Cover, alpha 0"));
-			Assert.True(Shows("RightPage: image page 1"));
+			Assert.True(Play.Shows("Cover: image Cover, alpha 0"));
+			Assert.True(Play.Shows("RightPage: image page 1"));
 			Host.Run(11);
-			Assert.True(Shows("RightPage: image page 3"));
+			Assert.True(Play.Shows("RightPage: image page 3"));
 			Host.Click("BookNext");
 			Host.Run(1);
-			Assert.True(Shows("RightPage: image page 5"));
+			Assert.True(Play.Shows("RightPage: image page 5"));
 			Host.Click("BookPrev");
 			Host.Run(1);
-			Assert.True(Shows("RightPage: image page 3"));
+			Assert.True(Play.Shows("RightPage: image page 3"));
 			Host.Click("BookBack");
 			Assert.False(Shown("Cover"));
 			Assert.Equal(1f, Music);

@@ -92,9 +92,7 @@ namespace KidsApp.Example
 		static T Dialog<T>(string name, Transform parent, string showState) where T : MonoBehaviour
 		{
 			var dialog = Make.Ui(name, parent).AddComponent<T>();
-			var anim = dialog.GetComponent<Animator>();
-			anim.AddState(showState, 0.5f, false, "ShowDialog");
-			anim.AddState("Hide", 0.5f, false, "!ShowDialog", "OnHide");
+			Make.DialogStates(dialog.GetComponent<Animator>(), showState);
 			return dialog;
 		}
 
@@ -112,7 +110,7 @@ namespace KidsApp.Example
 			for (int i = 0; i < p.bodyParts.Length; i++)
 			{
 				var part = (string)parts[2 * i];
-				var target = p.bodyParts[i] = Clickable<BodyPart>(part, p.transform, 0, (float)parts[2 * i + 1], 1.5f);
+				var target = p.bodyParts[i] = Make.Clickable<BodyPart>(part, p.transform, 0, (float)parts[2 * i + 1], 1.5f, 1.5f);
 				target.partName = part;
 				p.regals[i] = Shelf(part, parent, -7.5f + 2.5f * i, target, i == 0 ? 3 : 2);
 			}
@@ -132,7 +130,7 @@ namespace KidsApp.Example
 				cloth.isChador = part == "Scarf" && i == 2;
 				cloth.name = cloth.isChador ? "Chador" : part + Locations[i];
 				cloth.properLocation = i.ToString();
-				cloth.sideview = Clickable<Selectable>(cloth.name, t, 0, 3.5f - 1.5f * i, 1.2f);
+				cloth.sideview = Make.Clickable(cloth.name, t, 0, 3.5f - 1.5f * i, 1.2f, 1.2f);
 				cloth.varieties = new Regal.ClothEntity.VarietyDescriptor[colors];
 				for (int c = 0; c < colors; c++)
 				{
@@ -144,27 +142,17 @@ namespace KidsApp.Example
 					};
 				}
 			}
-			regal.preview = Clickable<Selectable>(part + "Preview", t, 0, -2.5f, 1.2f);
+			regal.preview = Make.Clickable(part + "Preview", t, 0, -2.5f, 1.2f, 1.2f);
 			regal.colorPicker = Make.Add<ColorPicker>(part + "Colors", t, 0, -4f);
 			regal.colorPicker.defaultIcon = Host.Sprite("ColorSlot");
 			regal.colorPicker.slots = new Selectable[3];
 			for (int c = 0; c < 3; c++)
-				regal.colorPicker.slots[c] = Clickable<Selectable>(part + "Color" + (c + 1), regal.colorPicker.transform, 0.8f * (c - 1), 0, 0.7f);
+				regal.colorPicker.slots[c] = Make.Clickable(part + "Color" + (c + 1), regal.colorPicker.transform, 0.8f * (c - 1), 0, 0.7f, 0.7f);
 			var flight = regal.wearingTransition = Make.Add<FadeTransition>(part + "Flight", t);
 			flight.transitionCurve = Make.Curve(0.5f);
 			flight.begin = Make.Add<SpriteRenderer>(part + "FlightBegin", flight.transform);
 			flight.end = Make.Add<SpriteRenderer>(part + "FlightEnd", flight.transform);
 			return regal;
-		}
-
-		/// <summary>A sprite with a square collider and a Selectable (or BodyPart) that tints it.</summary>
-		static T Clickable<T>(string name, Transform parent, float x, float y, float size) where T : Selectable
-		{
-			var r = Make.Sprite(name, parent, x, y);
-			r.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(size, size);
-			var s = r.gameObject.AddComponent<T>();
-			s.spriteRenderer = r;
-			return s;
 		}
 	}
 }

@@ -21,9 +21,7 @@ namespace KidsApp.Example
 			manager.sfxWin = Make.Clip("win", 2);
 			manager.sfxFail = Make.Clip("fail", 2);
 			manager.gemAnimation = Make.Image("Gem", rig.ui.transform).gameObject.AddComponent<GemAnimation>();
-			var gem = manager.gemAnimation.GetComponent<Animator>();
-			gem.AddState("Hidden", 0);
-			gem.AddState("Show", 1f, false, "Show");
+			Make.ShowState(manager.gemAnimation.GetComponent<Animator>(), 1f);
 
 			// The table of foods, and a shelf object a portion: Apple counts twice, the third is one too many.
 			var foods = Make.Add<FoodManager>("Foods");

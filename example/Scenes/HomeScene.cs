@@ -80,9 +80,7 @@ namespace KidsApp.Example
 			manager.sfxFail = Make.Clip("fail", 2);
 			manager.cameraFadeImage = Make.Image("CameraFade", ui);
 			manager.gemAnimation = Make.Image("HomeGem", ui).gameObject.AddComponent<GemAnimation>();
-			var gemAnim = manager.gemAnimation.GetComponent<Animator>();
-			gemAnim.AddState("Hidden", 0);
-			gemAnim.AddState("Show", 1f, false, "Show");
+			Make.ShowState(manager.gemAnimation.GetComponent<Animator>(), 1f);
 
 			var watch = manager.stopwatch = Make.Ui("Stopwatch", ui).AddComponent<Stopwatch>();
 			watch.duration = 120;
@@ -92,9 +90,7 @@ namespace KidsApp.Example
 			watch.sfxHurryUp = Make.Clip("hurry-up", 1);
 			watch.sfxAlarm = Make.Clip("alarm", 0.5f);
 			watch.sfxTimesUp = Make.Clip("times-up", 1);
-			var watchAnim = watch.GetComponent<Animator>();
-			watchAnim.AddState("Hidden", 0);
-			watchAnim.AddState("Show", 1f, false, "Show", "StartTiming");
+			Make.ShowState(watch.GetComponent<Animator>(), 1f, "StartTiming");
 			watch.onTimingStarted.AddListener(manager.StartGame);
 			watch.onTimesUp.AddListener(manager.StopGame);
 

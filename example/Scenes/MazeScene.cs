@@ -28,8 +28,7 @@ namespace KidsApp.Example
 			manager.sfxFail = Make.Clip("fail", 2);
 
 			var gem = Make.Image("Gem", rig.ui.transform).gameObject.AddComponent<GemAnimation>();
-			gem.GetComponent<Animator>().AddState("Hidden", 0);
-			gem.GetComponent<Animator>().AddState("Show", 1f, false, "Show");
+			Make.ShowState(gem.GetComponent<Animator>(), 1f);
 			manager.gemAnimation = gem;
 
 			var path1 = Path("Path1", -6, 2, false, new Vector2(-6, -3), new Vector2(-6, 1), new Vector2(-3, 1));

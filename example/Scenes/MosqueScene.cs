@@ -53,12 +53,11 @@ namespace KidsApp.Example
 			manager.sfxFail = Make.Clip("fail");
 			manager.player = Make.Add<GAFBakedMovieClip>("Player", manager.transform);
 			var gem = Make.Image("MosqueGem", ui);
-			gem.gameObject.AddComponent<Animator>().AddState("Idle", 0);
-			gem.GetComponent<Animator>().AddState("Show", 1f, false, "Show");
+			Make.ShowState(gem.gameObject.AddComponent<Animator>(), 1f);
 			manager.gemAnimation = gem.gameObject.AddComponent<GemAnimation>();
 
 			var namaz = manager.dlgNamaz = Make.Ui("NamazDialog", ui).AddComponent<NamazDialog>();
-			Dialog(namaz.GetComponent<Animator>(), "ShowNamazDialog");
+			Make.DialogStates(namaz.GetComponent<Animator>(), "ShowNamazDialog");
 			var names = new[] { "TwoRekaats", "ThreeRekaats", "FourRekaats" };
 			namaz.namazButtons = new Button[3];
 			namaz.gems = new NamazDialog.GemIndicator[3];
@@ -72,7 +71,7 @@ namespace KidsApp.Example
 			namaz.gemIconDisabled = Host.Sprite("gem not earned");
 
 			var difficulty = manager.dlgDifficulty = Make.Ui("DifficultyDialog", ui).AddComponent<DifficultyDialog>();
-			Dialog(difficulty.GetComponent<Animator>(), "ShowDifficultyDialog");
+			Make.DialogStates(difficulty.GetComponent<Animator>(), "ShowDifficultyDialog");
 			difficulty.autoStartUpDelay.enabled = false;
 			difficulty.buttons = new[]
 			{
@@ -83,8 +82,7 @@ namespace KidsApp.Example
 			var watch = manager.stopwatch = Make.Ui("Stopwatch", ui).AddComponent<Stopwatch>();
 			watch.autoStartUpDelay.enabled = false;
 			watch.duration = 120;
-			watch.GetComponent<Animator>().AddState("Idle", 0);
-			watch.GetComponent<Animator>().AddState("Show", 0.5f, false, "Show", "StartTiming");
+			Make.ShowState(watch.GetComponent<Animator>(), 0.5f, "StartTiming");
 			watch.rootTransform = (RectTransform)Make.Image("Hourglass", watch.transform).transform;
 			watch.text = Make.Text("StopwatchText", watch.rootTransform);
 			watch.audioSource = Make.Audio(watch.gameObject);
@@ -96,13 +94,6 @@ namespace KidsApp.Example
 			difficulty.onHide.AddListener(manager.StartGame);
 			difficulty.onHide.AddListener(watch.Show);
 			watch.onTimesUp.AddListener(manager.StopGame);
-		}
-
-		static void Dialog(Animator anim, string show)
-		{
-			anim.AddState("Idle", 0);
-			anim.AddState(show, 0.5f, false, "ShowDialog");
-			anim.AddState("Hide", 0.5f, false, "!ShowDialog", "OnHide");
 		}
 
 		static BubbleBehaviour Bubble(Detail detail, float x, float y)
