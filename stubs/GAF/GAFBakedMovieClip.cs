@@ -58,10 +58,7 @@ namespace GAF.Core
 		{
 			if (!playing) return;
 			time += Time.deltaTime;
-			if (time * frameRate >= framesCount)
-			{
-				stop();
-			}
+			if (time * frameRate >= framesCount) stop();
 		}
 
 		internal override string Look()

@@ -89,11 +89,14 @@ namespace UnityEngine
 			position += dt;
 			if (position < clip.length) return;
 			if (loop && clip.length > 0) position %= clip.length;
-			else playing = paused = false;
-			if (!playing) position = 0;
+			else
+			{
+				playing = paused = false;
+				position = 0;
+			}
 		}
 
-		internal override void CopyEngineState(Component copy, System.Collections.Generic.Dictionary<object, object> map)
+		internal override void CopyEngineState(Component copy, Dictionary<object, object> map)
 		{
 			((AudioSource)copy).audioClip = audioClip;
 			((AudioSource)copy).sourceVolume = sourceVolume;

@@ -136,6 +136,9 @@ namespace UnityEngine
 				if (go.activeInHierarchy) Awaken(go);
 		}
 
+		/// <summary>Not destroyed, and enabled where it can be switched off.</summary>
+		internal static bool Enabled(Component c) { return !c.destroyed && (!(c is Behaviour) || ((Behaviour)c).enabled); }
+
 		internal static IEnumerable<Component> ActiveComponents()
 		{
 			return objects.ToArray().Where(o => o.activeInHierarchy).SelectMany(o => o.components.ToArray()).Where(c => !c.destroyed);
@@ -193,7 +196,7 @@ namespace UnityEngine
 
 			Host.DispatchPointer();
 			Broadcast("Update", Running());
-			foreach (var c in ActiveComponents().Where(c => !(c is Behaviour) || ((Behaviour)c).enabled).ToArray())
+			foreach (var c in ActiveComponents().Where(Enabled).ToArray())
 				c.EngineUpdate();
 			MovieTexture.Advance(Time.unscaledDeltaTime);
 			RunInvokes();
@@ -486,7 +489,7 @@ namespace UnityEngine
 				if (c is Behaviour) ((Behaviour)cc).enabled = ((Behaviour)c).enabled;
 			}
 			foreach (var child in go.transform.children)
-				((GameObject)CloneTree(child.gameObject, map)).transform.SetParent(copy.transform, false);
+				CloneTree(child.gameObject, map).transform.SetParent(copy.transform, false);
 			return copy;
 		}
 

@@ -201,7 +201,7 @@ namespace UnityEngine
 			foreach (var go in Engine.objects.ToArray())
 			{
 				if (!go.activeInHierarchy) continue;
-				var parts = go.components.Where(c => !c.destroyed && (!(c is Behaviour) || ((Behaviour)c).enabled))
+				var parts = go.components.Where(Engine.Enabled)
 					.Select(c => c.Look()).Where(s => s != null).ToArray();
 				if (parts.Length > 0) lines.Add("  " + go.name + ": " + string.Join(", ", parts));
 			}

@@ -104,9 +104,8 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var r in new[] { req.m_Type0, req.m_Type1 })
-					if (r != null && !typeof(Transform).IsAssignableFrom(r) && GetComponent(r) == null)
-						AddComponent(r);
+				if (!typeof(Transform).IsAssignableFrom(req.m_Type0) && GetComponent(req.m_Type0) == null)
+					AddComponent(req.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.Bind(this);
 			Engine.FillSerializedDefaults(c);

@@ -11,7 +11,7 @@ namespace UnityEngine.UI
 
         internal override string Look()
         {
-            if (!enabled || color.a == 0) return null;
+            if (color.a == 0) return null;
             var look = "image " + (sprite ? sprite.name : "none");
             if (fillAmount < 1) look += " filled " + fillAmount.ToString("0.##", CultureInfo.InvariantCulture);
             return look;

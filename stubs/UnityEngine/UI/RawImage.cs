@@ -8,7 +8,7 @@ namespace UnityEngine.UI
 
         internal override string Look()
         {
-            if (!enabled || !texture) return null;
+            if (!texture) return null;
             return "video " + texture.name;
         }
     }

@@ -8,7 +8,7 @@ namespace UnityEngine.UI
 
         internal override string Look()
         {
-            if (!enabled || string.IsNullOrEmpty(text)) return null;
+            if (string.IsNullOrEmpty(text)) return null;
             return "\"" + text + "\"";
         }
     }
