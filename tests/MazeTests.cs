@@ -84,9 +84,11 @@ namespace KidsApp.Tests
 		public void PathWithOnlyAGoodClipPlaysJustThatOne()
 		{
 			Play.Start("Maze");
+			Host.Find("Path2").transform.position = new Vector3(0, 1, 0);
 			Host.Click("Path2Button");
-			// Its path is reversed: the knob starts from the last point.
+			// Its path is reversed: the knob starts from the last point, where the moved path has it.
 			Assert.InRange(Knob.x, 5.8f, 6f);
+			Assert.InRange(Knob.y, -2.1f, -1.9f);
 			RunLocked(() => Play.Sounded("path2good-sound"));
 			Host.Step();
 			Assert.Contains("Path2GoodMovie: movie clip", Host.Describe());
@@ -141,6 +143,14 @@ namespace KidsApp.Tests
 			Host.Run(1);
 			Assert.False(bad.isPlaying);
 			Assert.Equal(movie, Line("Path1BadMovie"));
+			Host.Click("Continue");
+			Assert.True(bad.isPlaying);
+
+			// The movie has ended and its sound goes on: a pause holds the sound, and the good clip waits.
+			Host.Run(1.7f);
+			Host.Click("MenuButton");
+			Host.Run(1);
+			Assert.False(Play.Sounded("path1good-sound"));
 			Host.Click("Continue");
 			Assert.True(bad.isPlaying);
 		}

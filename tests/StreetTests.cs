@@ -121,6 +121,15 @@ namespace KidsApp.Tests
 			Assert.Equal(1, Time.timeScale);
 			Assert.False(Selectable.isClickLocked);
 			Assert.True(Shown("MenuButton"));
+
+			// A stage whose menu button is left unassigned still pauses and resumes.
+			Play.Start();
+			Host.Build(() => { MazeScene.Build(); Host.Find("GameManager").GetComponent<GameManager>().btnInGameMenu = null; });
+			Host.Step();
+			Host.PressButton("Cancel");
+			Assert.Equal(0, Time.timeScale);
+			Host.Click("Continue");
+			Assert.Equal(1, Time.timeScale);
 		}
 
 		[Fact]
@@ -243,6 +252,13 @@ namespace KidsApp.Tests
 			Host.Click("BookBack");
 			Assert.False(Shown("Cover"));
 			Assert.Equal(1f, Music);
+
+			// Closed while a page still fades: the narration stays off.
+			Host.Click("IntroButton");
+			Host.Click("BookNext");
+			Host.Click("BookBack");
+			Host.Run(1);
+			Assert.False(Host.Find("IntroBook").GetComponent<AudioSource>().isPlaying);
 		}
 
 		[Fact]

@@ -54,14 +54,14 @@ namespace KidsApp.Example
 			return path;
 		}
 
-		/// <summary>A clip on the display: a GAF movie of 2 seconds and its sound.</summary>
+		/// <summary>A clip on the display: a GAF movie of 2 seconds and its sound, which lasts half a second longer.</summary>
 		static GafAudioVideo Clip(string name, Transform parent)
 		{
 			var av = Make.Add<GafAudioVideo>(name, parent, 0, 3);
 			av.autoPlay = true;
 			av.videoClip = Make.Add<GAFBakedMovieClip>(name + "Movie", av.transform);
 			av.videoClip.framesCount = 60;
-			av.audioClip = Make.Clip(name.ToLower() + "-sound", 2);
+			av.audioClip = Make.Clip(name.ToLower() + "-sound", 2.5f);
 			av.audioSource = Make.Audio(av.gameObject);
 			return av;
 		}

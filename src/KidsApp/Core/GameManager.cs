@@ -104,7 +104,7 @@ namespace KidsApp.Core
                 if (CanPauseGame())
                 {
                     PauseGame();
-                    if (isPauseRequested)
+                    if (isPauseRequested && IsGamePaused)
                     {
                         isPauseRequested = false;
                         if (onGamePausedCallback != null)
@@ -259,7 +259,7 @@ namespace KidsApp.Core
 
         public void ShowBtnInGameMenu(bool show = true)
         {
-            btnInGameMenu.gameObject.SetActive(show);
+            if (btnInGameMenu) btnInGameMenu.gameObject.SetActive(show);
         }
 
         public void OnBtnInGameMenuClicked()

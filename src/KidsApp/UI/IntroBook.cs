@@ -218,7 +218,8 @@ namespace KidsApp.UI
 			// Seeking the narration keeps it in step with pages turned by hand.
 			audioSource.time = pageData[pageIndex].audioOffset;
 			
-			if (!audioSource.isPlaying)
+			// A book closed during the fade stays silent.
+			if (isPlaying && !audioSource.isPlaying)
 			{
 				audioSource.Play();
 			}

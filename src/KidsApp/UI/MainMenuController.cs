@@ -239,7 +239,7 @@ namespace KidsApp.UI
             // stop.
             if (value) Sh.Tools.Selectable.LockClick();
             else Sh.Tools.Selectable.UnlockClick();
-            GameManager.Current.btnInGameMenu.gameObject.SetActive(!value);
+            GameManager.Current.ShowBtnInGameMenu(!value);
             gafCredits.gameObject.SetActive(value);
             btnCreditsBack.gameObject.SetActive(value);
         }

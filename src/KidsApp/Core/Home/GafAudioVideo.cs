@@ -27,6 +27,7 @@ namespace KidsApp.Core.Home
     public AudioSource audioSource;
 
     bool _isPlaying = false;
+    bool isAudioPending = false;
 
     public bool isPlaying
     {
@@ -131,13 +132,14 @@ namespace KidsApp.Core.Home
     IEnumerator WaitForAudioToComplete()
     {
       // The loop also ends if the source was given another clip, so other audio is never waited
-      // on.
-      while (audioClip && audioSource && audioSource.clip == audioClip && audioSource.isPlaying)
+      // on. It waits out a pending audio delay, and a pause, in which the source reports not
+      // playing.
+      while (isAudioPending || audioClip && audioSource && audioSource.clip == audioClip && (audioSource.isPlaying || GameManager.Current.IsGamePaused))
       {
         yield return null;
       }
 
-      audioSource.clip = null;
+      if (audioSource.clip == audioClip) audioSource.clip = null;
       isPlaying = false;
     }
 
@@ -147,7 +149,9 @@ namespace KidsApp.Core.Home
       {
         if (audioDelay > 0)
         {
+          isAudioPending = true;
           yield return new WaitForSeconds(audioDelay);
+          isAudioPending = false;
         }
 
         audioSource.clip = audioClip;

@@ -289,11 +289,13 @@ namespace KidsApp.Core.Home
             currentRoom = newRoom;
             newRoom.OnRoomEntered();
             
-            // A transition already running is stopped so two fades never fight over
-            // cameraFadeImage.
+            // A transition already running is stopped, with its fade and its click lock, so two
+            // fades never fight over cameraFadeImage.
             if(waitForRoomTransition != null)
             {
                 StopCoroutine(waitForRoomTransition);
+                StopCoroutine(cameraFading);
+                Selectable.UnlockClick();
             }
             StartCoroutine(waitForRoomTransition = WaitForRoomTransition(oldRoom, newRoom, door));
             return true;
@@ -313,12 +315,13 @@ namespace KidsApp.Core.Home
         }
 
         IEnumerator waitForRoomTransition;
+        IEnumerator cameraFading;
         IEnumerator WaitForRoomTransition(Room oldRoom, Room newRoom, Door door)
         {
             // Input stays locked from fade-out until fade-in ends, so no click lands mid-move.
             Selectable.LockClick();
 
-            yield return StartCoroutine(FadeCamera(false));
+            yield return StartCoroutine(cameraFading = FadeCamera(false));
             
             var dPlayerTarget = door.targetDoor.GetComponent<PlayerTarget>();
             // Prefers the target door's PlayerTarget stop point. Only y is remapped onto the new
@@ -326,7 +329,7 @@ namespace KidsApp.Core.Home
             RepositionPlayer(newRoom.MapPosition(dPlayerTarget ? dPlayerTarget.stopPosition : door.targetDoor.transform.position));
             newRoom.SetCameraConstraints();
             
-            yield return StartCoroutine(FadeCamera(true));
+            yield return StartCoroutine(cameraFading = FadeCamera(true));
 
             Selectable.UnlockClick();
 

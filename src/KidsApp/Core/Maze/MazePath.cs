@@ -73,9 +73,10 @@ namespace KidsApp.Core.Maze
 
         private Vector2 GetPathPoint(int index, bool applyOffset = true)
         {
-            // Points are local to the collider, so only its offset is added; reversePath walks the
-            // same points from the end, e.g. with 5 points index 0 maps to 4.
-            return colid.points [reversePath ? colid.pointCount - 1 - index : index] + colid.offset;
+            // Points are local to the collider: its offset is added and the path's transform takes
+            // them to the world; reversePath walks the same points from the end, e.g. with 5 points
+            // index 0 maps to 4.
+            return transform.TransformPoint(colid.points [reversePath ? colid.pointCount - 1 - index : index] + colid.offset);
         }
 
         private void OnButtonPushed()
