@@ -27,7 +27,7 @@ namespace KidsApp.Tests
 			PlayerPrefs.DeleteAll();
 			var street = typeof(Core.MainStreet.HomeManager);
 			street.GetField("isStartUp", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
-			street.GetField("lastStateName", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			street.GetField("lastStageName", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Scenes.Register();
 			if (scene != null) Host.LoadScene(scene);
 		}

@@ -406,11 +406,11 @@ namespace KidsApp.Core
             howManyGemsNow += StoreManager.FIELD_SVG_MAZE_GEMS_ACHIEVED.Value;
             howManyGemsNow += StoreManager.FIELD_SVG_HOME_GEMS_ACHIEVED.Value;
 
-            string gemStates1 = StoreManager.FIELD_SVG_CLOTH_STORE_GEMS_ACHIEVED.Value
+            string gemStates = StoreManager.FIELD_SVG_CLOTH_STORE_GEMS_ACHIEVED.Value
                 + StoreManager.FIELD_SVG_MOSQUE_GEMS_ACHIEVED.Value;
-            for (int i = 0; i < gemStates1.Length; i++)
+            for (int i = 0; i < gemStates.Length; i++)
             {
-                if (gemStates1[i] == '1')
+                if (gemStates[i] == '1')
                     howManyGemsNow++;
             }
 

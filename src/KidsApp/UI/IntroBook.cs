@@ -185,19 +185,19 @@ namespace KidsApp.UI
 		{
 			// Reaching the end of fadeDuration sets alpha exactly, whatever the frame timing.
 			float time = 0;
-			float alpha1 = group.alpha;
-			float alpha2 = fadeIn ? 1 : 0;
+			float startAlpha = group.alpha;
+			float endAlpha = fadeIn ? 1 : 0;
 
 			while (time < fadeDuration)
 			{
-				group.alpha = Mathf.Lerp(alpha1, alpha2, (time / fadeDuration));
+				group.alpha = Mathf.Lerp(startAlpha, endAlpha, (time / fadeDuration));
 
 				time += Time.deltaTime;
 
 				yield return null;
 			}
 
-			group.alpha = alpha2;
+			group.alpha = endAlpha;
 
 			if (callback != null)
 			{

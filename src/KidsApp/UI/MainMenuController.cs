@@ -196,7 +196,7 @@ namespace KidsApp.UI
 
                 if (Screen.currentResolution.Equals(res))
                 {
-                    HeighlightResButton(button);
+                    HighlightResButton(button);
                     // The index stored is one past the matching entry. With 10 resolutions and a
                     // match at i=4, index is 5 and the scroll position is 1-5/10=0.5.
                     index = i + 1;
@@ -319,11 +319,11 @@ namespace KidsApp.UI
 
         public void OnSelectResolution(Resolution res, Button button)
         {
-            HeighlightResButton(button);
+            HighlightResButton(button);
             Screen.SetResolution(res.width, res.height, true, res.refreshRate);
         }
 
-        void HeighlightResButton(Button button)
+        void HighlightResButton(Button button)
         {
             if (lastResButton)
             {

@@ -17,12 +17,12 @@ namespace KidsApp.UI
             /// Cell is a struct, so Enable only changes the copy it is called on. The sprite change
             /// shows because image is a reference.
             /// </summary>
-            public bool isEabled { get; private set; }
+            public bool isEnabled { get; private set; }
             public Sprite enabledSprite;
             public void Enable()
             {
                 image.sprite = enabledSprite;
-                isEabled = true;
+                isEnabled = true;
             }
         }
 

@@ -211,8 +211,8 @@ namespace KidsApp.Core.ClothStore
         {
             // This assumes something is already worn; selWorn.cloth must belong to clothes,
             // because an index of -1 would throw here.
-            int idxBackup = Array.IndexOf(clothes, selWorn.cloth);
-            selPrev.cloth = clothes[idxBackup];
+            int wornIndex = Array.IndexOf(clothes, selWorn.cloth);
+            selPrev.cloth = clothes[wornIndex];
             selPrev.varietyIdx = selWorn.varietyIdx;
 
             UpdatePreview();

@@ -12,7 +12,7 @@ namespace KidsApp.Core.GemRoom
 
         void Start()
         {
-            moviePlayer.onMoviedEnd += OnMovieEnd;
+            moviePlayer.onMovieEnd += OnMovieEnd;
 
 
             for (int i = 0; i < buttons.Length; i++)

@@ -20,7 +20,7 @@ namespace KidsApp.Core.GemRoom
 
     AspectRatioFitter arFitter;
 
-    public event Action<MoviePlayer> onMoviedEnd;
+    public event Action<MoviePlayer> onMovieEnd;
     PlaybackStatus _playback;
     MovieTexture video;
 
@@ -43,19 +43,19 @@ namespace KidsApp.Core.GemRoom
       get { return _playback; }
       set
       {
-        // Setting the same status twice does nothing, so onMoviedEnd cannot fire twice for one
+        // Setting the same status twice does nothing, so onMovieEnd cannot fire twice for one
         // ending.
         if (_playback != value)
         {
-          // onMoviedEnd fires only on a move from Playing or Paused to Stopped; a stop from None
+          // onMovieEnd fires only on a move from Playing or Paused to Stopped; a stop from None
           // never raises it.
           if ((_playback == PlaybackStatus.Playing || _playback == PlaybackStatus.Paused) && value == PlaybackStatus.Stopped)
           {
             _playback = value;
 
-            if (onMoviedEnd != null)
+            if (onMovieEnd != null)
             {
-              onMoviedEnd(this);
+              onMovieEnd(this);
             }
           }
           else
@@ -70,7 +70,7 @@ namespace KidsApp.Core.GemRoom
     void Update()
     {
       // The texture is the only signal of a natural end, so the status is switched to Stopped here
-      // to raise onMoviedEnd.
+      // to raise onMovieEnd.
       if (playback == PlaybackStatus.Playing && !video.isPlaying)
       {
         playback = PlaybackStatus.Stopped;
@@ -101,7 +101,7 @@ namespace KidsApp.Core.GemRoom
 
       this.video = video;
 
-      // Resets to None without raising onMoviedEnd, since only Playing or Paused to Stopped raises
+      // Resets to None without raising onMovieEnd, since only Playing or Paused to Stopped raises
       // it.
       playback = PlaybackStatus.None;
     }

@@ -129,24 +129,24 @@ namespace KidsApp.Core.Grocery
 
       foreach (var i in foodFed.Keys)
       {
-        var fd_ = FoodManager.current.foodData[i];
-        var count_ = foodFed[i];
+        var eatenData = FoodManager.current.foodData[i];
+        var eatenCount = foodFed[i];
 
-        if (fd_.nutrient < 0)
+        if (eatenData.nutrient < 0)
         {
-          unclampedHealth += fd_.nutrient * count_;
+          unclampedHealth += eatenData.nutrient * eatenCount;
         }
         else
         {
           // Example: nutrient 2, max 2, eaten 4 times gives 2*2 - 2*2 = 0.
-          var portion = Mathf.Clamp(count_, 0, fd_.max);
-          unclampedHealth += fd_.nutrient * portion;
+          var portion = Mathf.Clamp(eatenCount, 0, eatenData.max);
+          unclampedHealth += eatenData.nutrient * portion;
 
-          if (fd_.nutrient >= 0)
+          if (eatenData.nutrient >= 0)
           {
             // Only remove nutrient once
-            var extra = Mathf.Max(0, count_ - fd_.max);
-            unclampedHealth -= fd_.nutrient * extra;
+            var extra = Mathf.Max(0, eatenCount - eatenData.max);
+            unclampedHealth -= eatenData.nutrient * extra;
           }
         }
       }

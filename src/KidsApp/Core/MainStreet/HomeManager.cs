@@ -35,7 +35,7 @@ namespace KidsApp.Core.MainStreet
         /// Static so the stage name survives the scene load and the camera can start zoomed on that
         /// house.
         /// </summary>
-        static string lastStateName;
+        static string lastStageName;
         
         public static HomeManager current { get; private set; }
         /// <summary>
@@ -74,10 +74,10 @@ namespace KidsApp.Core.MainStreet
                     isStartUp = false;
                 }
             }
-            else if(lastStateName != null)
+            else if(lastStageName != null)
             {
                 // Returning from a stage: the camera snaps onto that house, then eases back out.
-                ZoomBackCameraFromStage(lastStateName);
+                ZoomBackCameraFromStage(lastStageName);
             }
 
             if(StoreManager.FIELD_SVG_ACHIEVED_ALL_GEMS.Value > 0)
@@ -142,12 +142,12 @@ namespace KidsApp.Core.MainStreet
             Selectable.UnlockClick();
         }
 
-        public void ZoomBackCameraFromStage(string stateName)
+        public void ZoomBackCameraFromStage(string stageName)
         {
             foreach(var s in stages)
             {
-                // Matches on the static lastStateName, not the stateName argument.
-                if(s.stageName == lastStateName)
+                // Matches on the static lastStageName, not the stageName argument.
+                if(s.stageName == lastStageName)
                 {
                     var camera = Camera.main;
                     camera.orthographicSize = s.cameraZoomInSize;
@@ -198,7 +198,7 @@ namespace KidsApp.Core.MainStreet
         public void LoadStage(string name)
         {
             // Saved before the load because this object is destroyed with the scene.
-            lastStateName = name;
+            lastStageName = name;
             UnityEngine.SceneManagement.SceneManager.LoadScene(name);
         }
 

@@ -66,10 +66,10 @@ namespace KidsApp.Core.Mosque {
 
         float CalcLongestCurveDuration () {
             // Each curve needs at least one key, or indexing keys throws.
-            var dur = curveX.keys[curveX.keys.Length - 1].time - curveX.keys[0].time;
-            var dur2 = curveY.keys[curveY.keys.Length - 1].time - curveY.keys[0].time;
-            var dur3 = curveScale.keys[curveScale.keys.Length - 1].time - curveScale.keys[0].time;
-            return Mathf.Max (dur, dur2, dur3);
+            var durX = curveX.keys[curveX.keys.Length - 1].time - curveX.keys[0].time;
+            var durY = curveY.keys[curveY.keys.Length - 1].time - curveY.keys[0].time;
+            var durScale = curveScale.keys[curveScale.keys.Length - 1].time - curveScale.keys[0].time;
+            return Mathf.Max (durX, durY, durScale);
         }
     }
 }
