@@ -96,7 +96,7 @@ namespace KidsApp.Core
 
         private Transform DetermineOrigin()
         {
-            return alternativeOrigin != null? alternativeOrigin.transform : transform;
+            return alternativeOrigin != null? alternativeOrigin : transform;
         }
     }
 }

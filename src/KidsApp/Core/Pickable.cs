@@ -52,13 +52,12 @@ namespace KidsApp.Core
             if (other.gameObject.CompareTag("Player"))
             {
                 var hc = other.gameObject.GetComponent<HumanController>();
-                bool res = ApplyPickable(hc);
 
-                if (res)
+                if (ApplyPickable(hc))
                 {
                     if (vfxPickUp != null)
                     {
-                        var vfx = Instantiate(vfxPickUp, transform.position, Quaternion.identity) as GameObject;
+                        var vfx = Instantiate(vfxPickUp, transform.position, Quaternion.identity);
                         var sfxPlayer = vfx.GetComponent<Sh.Tools.SoundEffectPlayer>();
 
                         if (sfxPlayer)

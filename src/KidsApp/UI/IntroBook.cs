@@ -73,11 +73,10 @@ namespace KidsApp.UI
 			{
 				if (!GameManager.Current.IsGamePaused)
 				{
-					// 0 and the sentinel from SetNextAudioOffset mean there is no next page;
-					// Int32.MaxValue-1 as a float rounds to 2.1474836E+09.
+					// 0 and the sentinel from SetNextAudioOffset mean there is no next page.
 					if (audioSource.time >= nextAudioOffset &&
 					    nextAudioOffset != 0 &&
-					    nextAudioOffset != 2.1474836E+09f)
+					    nextAudioOffset != Int32.MaxValue-1)
 					{
 						OnNextButtonClicked();
 					}
@@ -267,7 +266,7 @@ namespace KidsApp.UI
 			}
 			else 
 			{
-				nextAudioOffset = System.Int32.MaxValue-1;
+				nextAudioOffset = Int32.MaxValue-1;
 			}
 		}
 

@@ -89,7 +89,7 @@ namespace KidsApp.Core.ClothStore
 
 
             // Initialize game depending on the selected difficulty
-            if (dlgDifficulty.SelectedDifficultyId == 1)
+            if (dlgDifficulty.SelectedDifficultyId == DifficultyDialog.DIFFICULTY_HARD)
             {
                 stopwatch.Show();
                 stopwatch.onTimingStarted.RemoveAllListeners();
@@ -151,7 +151,7 @@ namespace KidsApp.Core.ClothStore
             StartCoroutine(FlashToLocationBackground());
             var gm = GameManager.Current;
 
-            if (dlgDifficulty.SelectedDifficultyId == 1)
+            if (dlgDifficulty.SelectedDifficultyId == DifficultyDialog.DIFFICULTY_HARD)
             {
                 // Only timed mode earns a gem, for the selected location. It is saved before the
                 // gem animation. The level message waits for that animation, which starts after 2

@@ -15,10 +15,10 @@ namespace KidsApp.Core.Home
   {
     [HomeManager.Objective(true)]
     public string objective;
-    public UnityEngine.Animator animBlink;
-    public UnityEngine.Events.UnityEvent onInteract;
-    [UnityEngine.Header("Transition:")]
-    public KidsApp.Core.Transitions.FadeTransition transition;
+    public Animator animBlink;
+    public UnityEvent onInteract;
+    [Header("Transition:")]
+    public FadeTransition transition;
     public SpriteRenderer endTransitionSpriteRend;
 
     protected virtual void Start()

@@ -6,7 +6,6 @@ using KidsApp.UI;
 using GAF;
 using GAF.Core;
 using Sh.Tools;
-using System.Xml.Serialization;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Selectable = Sh.Tools.Selectable;

@@ -43,13 +43,13 @@ namespace KidsApp.Core.MainStreet
             // Locks input for the zoom; LoadStage then replaces the scene.
             HomeManager.current.isCameraInTransition = true;
             Selectable.LockClick();
-            var camera = UnityEngine.Camera.main;
+            var camera = Camera.main;
             var targetPos = transform.position;
             targetPos.z = camera.transform.position.z;
             float zoomVel = 0;
             Vector3 moveVel = Vector3.zero;
-            // Stops once the size is within 0.1 of the target.
-            while (Mathf.Abs(camera.orthographicSize - cameraZoomInSize) > 0.1f)
+            // Stops once the size is within ZoomInThreshold of the target.
+            while (Mathf.Abs(camera.orthographicSize - cameraZoomInSize) > HomeManager.ZoomInThreshold)
             {
                 Utils.ZoomCamera(camera, cameraZoomInSize, targetPos, ref zoomVel, ref moveVel, cameraSmoothTime);
                 yield return null;

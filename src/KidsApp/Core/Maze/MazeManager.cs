@@ -105,7 +105,7 @@ namespace KidsApp.Core.Maze
         {
 			// The gem flag is set before saving; SaveIfChanged writes it only when the value
 			// differs from what Load read.
-			Sh.Tools.StoreManager.FIELD_SVG_MAZE_GEMS_ACHIEVED.Value = 1;
+			StoreManager.FIELD_SVG_MAZE_GEMS_ACHIEVED.Value = 1;
             SaveGame();
             var gm = GameManager.Current;
             // Gem animation runs first (about 4 seconds in total), then the finish screen, whose

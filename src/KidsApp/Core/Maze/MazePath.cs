@@ -97,7 +97,7 @@ namespace KidsApp.Core.Maze
             // Visits each point in order, moving at knobSpeed units per second; the exact equality
             // check ends because MoveTowards lands exactly on the target.
             for (var i = 0; i < colid.points.Length; i++) {
-                var nextPoint = (Vector3)(GetPathPoint(i));
+                var nextPoint = (Vector3)GetPathPoint(i);
                 while (knob.position != nextPoint) {
                     knob.position = Vector2.MoveTowards(knob.position, nextPoint, knobSpeed * Time.deltaTime);
                     yield return null;

@@ -64,7 +64,7 @@ namespace KidsApp.Core.Mosque {
 
             BubbleCreator.current.CreateBubblesForNamaz (
                 dlgNamaz.SelectedNamazId,
-                dlgDifficulty.SelectedDifficultyId == 1);
+                dlgDifficulty.SelectedDifficultyId == DifficultyDialog.DIFFICULTY_HARD);
             // The handler is added on every StartGame call; the scene is reloaded on restart,
             // which drops it.
             BubbleCreator.current.onNamazDone += (namazId) => {
@@ -88,8 +88,8 @@ namespace KidsApp.Core.Mosque {
         private void Win () {
             GameManager gm = GameManager.Current;
 
-            // Only difficulty 1, the one with azkar on, earns the gem for the chosen prayer.
-            if (dlgDifficulty.SelectedDifficultyId == 1) {
+            // Only the hard difficulty, the one with azkar on, earns the gem for the chosen prayer.
+            if (dlgDifficulty.SelectedDifficultyId == DifficultyDialog.DIFFICULTY_HARD) {
                 dlgNamaz.gems[dlgNamaz.SelectedNamazId].enabled = true;
                 SaveGame ();
                 StartCoroutine (PlayGemAnimation (() => {

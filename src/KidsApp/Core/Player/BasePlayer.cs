@@ -72,7 +72,7 @@ namespace KidsApp.Core.Player {
                     this.position = playerTarget ? playerTarget.stopPosition : hit.point;
                 }
 
-                return hit ? true : false;
+                return hit;
             }
         }
 
@@ -101,9 +101,8 @@ namespace KidsApp.Core.Player {
 
             if (res) {
                 Vector3 start = transform.position;
-                float x = target.position.x;
                 // Only x is taken from the target; the player keeps its own y and z.
-                start.x = x;
+                start.x = target.position.x;
 
                 // A new target cancels the walk in progress, so onReachDestination fires only for
                 // the last target.
